@@ -19,7 +19,7 @@ public class BattleManager : MonoBehaviour
     private bool gameFinisht = false;
     private bool firstSowSeed = false;
     [SerializeField] private GameObject PlantPrefab;
-    public ItemData SelectedItem;
+    [NonSerialized] public ItemData SelectedItem;
     [SerializeField] private GameObject SeedPrefab;
     [SerializeField] private GameObject EnemyPrefab;
     [SerializeField] private GameObject CoinPrefab;
@@ -58,6 +58,13 @@ public class BattleManager : MonoBehaviour
         LoadLevel();
         playSound = GetComponent<GameCore.PlaySound>();
         batleCoins = State.coins;
+    }
+
+    void OnDestroy()
+    {
+        ItemView.Ckicked -= OnSelectedItem;
+        Health.Dead -= OnDead;
+        Coin.Collected -= OnCollectCoin;
     }
 
     

@@ -146,7 +146,7 @@ public class CloudSpawner : MonoBehaviour
         if (moistureType == SoilType.Normal)
             moistureType = SoilType.Wet;
         
-        movement.Initialize(cloudSpeed * directionMultiplier, stopDuration, stopTargets, destroyTargetX, moistureType, curLevel);
+        movement.Initialize(cloudSpeed * directionMultiplier, stopDuration, stopTargets, destroyTargetX * directionMultiplier, moistureType, curLevel);
     }
 
     /// <summary>

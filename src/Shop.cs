@@ -33,6 +33,11 @@ public class Shop : MonoBehaviour
         } 
     }
 
+    private void OnDestroy()
+    {
+        ItemShop.Buyed -= OnBuyed;
+    }
+
     private void Start()
     {
         // Buyed is static, so this handler receives purchases from every ItemShop entry.
