@@ -125,6 +125,7 @@ public class SoilTile : MonoBehaviour
                 if (BattleManager.Instance.SelectedItem.Count <= 0)
                 {
                     BattleManager.Instance.playerInventory.RemoveItem(BattleManager.Instance.SelectedItem);
+                    BattleManager.Instance.ClearSelectedItem();
                 }
                 
                 ChangeSoilSprite(soilType);

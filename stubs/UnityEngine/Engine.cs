@@ -28,18 +28,25 @@ namespace UnityEngine
             Time.frameCount++;
             Time.now += Time.deltaTime;
             Input.NextFrame();
-            var live = new List<Component>();
-            ForEachLive(go => live.AddRange(go.components));
-            foreach (var c in live)
-                if (c is MonoBehaviour b && !b.started && b.enabled && IsLive(b)) { b.started = true; Call(b, "Start"); }
+            StartPending();
             Physics2D.Step();
-            foreach (var c in live)
+            foreach (var c in StartPending())
                 if (c is MonoBehaviour b && b.started && b.enabled && IsLive(b)) Call(b, "Update");
             foreach (var co in coroutines.ToArray())
                 if (!co.done && co.steppedFrame < Time.frameCount && Time.time >= co.resumeAt) Step(co);
             coroutines.RemoveAll(co => co.done);
             foreach (var d in doomed.Where(d => d.at <= Time.time).ToList()) { doomed.Remove(d); DestroyNow(d.obj); }
             SceneManagement.SceneManager.LoadPending();
+        }
+
+        /// <summary>Start for what has not started, as Unity does before physics and again before Update.</summary>
+        static List<Component> StartPending()
+        {
+            var live = new List<Component>();
+            ForEachLive(go => live.AddRange(go.components));
+            foreach (var c in live)
+                if (c is MonoBehaviour b && !b.started && b.enabled && IsLive(b)) { b.started = true; Call(b, "Start"); }
+            return live;
         }
 
         public static void Run(float seconds)

@@ -1,7 +1,10 @@
 using System.Linq;
+using System.Reflection;
+using GameCore;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class HomeTests : GameTest
@@ -26,5 +29,117 @@ public class HomeTests : GameTest
 
         Press("PlayButton");
         Assert.Equal("Game", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void OneUseItemsBoughtTwiceAreNotStacked()
+    {
+        Load("Home");
+        Press("BuyButton"); // weed remover, price 3
+        Press("BuyButton");
+        Assert.Equal(4, Scenes.State.coins);
+        Assert.Equal(new[] { ("ClearTheWeeds", 1), ("ClearTheWeeds", 1) }, Scenes.Inventory.Items.Select(i => (i.Name, i.Count)));
+    }
+
+    [Fact]
+    public void StateAddsNumbersIgnoresUnknownNamesResetsAndCoinsUIFollows()
+    {
+        Load("Home");
+        var state = Scenes.State;
+        var coins = Find<CoinsUI>().text;
+        Assert.Equal("10", coins.text);
+        state.SetState("coins", "-3");
+        Assert.Equal("7", coins.text);
+        state.SetState("curLevel", "2");
+        state.SetState("gold", "5");
+        Assert.Equal(2, state.curLevel);
+        Assert.Equal(7, state.coins);
+        Assert.Equal("", state.GetState("gold"));
+        Assert.Equal("2", state.GetState("curLevel"));
+
+        state.SoilTypeAridIsOpen = state.GeneAridIsOpen = state.TutorialShow = true;
+        state.ResetStats();
+        Assert.Equal((30, 0, false, false, true), (state.coins, state.curLevel, state.SoilTypeAridIsOpen, state.GeneAridIsOpen, state.TutorialShow));
+    }
+
+    static void Set(object target, string field, object value) =>
+        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+
+    static GameObject Child(GameObject parent, string name)
+    {
+        var go = new GameObject(name);
+        go.transform.SetParent(parent.transform, false);
+        return go;
+    }
+
+    static T PopupPrefab<T>(string name) where T : Popup => GameObject.Prefab(name).AddComponent<T>();
+
+    [Fact]
+    public void ScreenPopupsShowTheirDataAndCloseOnlyClearsTheirOwnPlace()
+    {
+        var screen = new GameObject("Screen").AddComponent<BaseScreen>();
+        var alertPrefab = PopupPrefab<AlertPopup>("Alert");
+        Set(alertPrefab, "textLabel", Child(alertPrefab.gameObject, "Message").AddComponent<TextMeshProUGUI>());
+        var picture = Child(alertPrefab.gameObject, "Picture");
+        picture.AddComponent<Image>();
+        picture.SetActive(false);
+        Set(alertPrefab, "image", picture);
+        var askPrefab = PopupPrefab<ConfirmationPopup>("Ask");
+        Set(askPrefab, "primaryText", Child(askPrefab.gameObject, "Primary").AddComponent<TextMeshProUGUI>());
+        Set(askPrefab, "secondaryText", Child(askPrefab.gameObject, "Secondary").AddComponent<TextMeshProUGUI>());
+
+        var alert = screen.OpenPopup<AlertPopup>(alertPrefab.gameObject);
+        alert.SetText("Hi");
+        var sprite = new Sprite { name = "gene" };
+        alert.SetImage(sprite);
+        Engine.Frame();
+        Assert.Same(screen.transform, alert.transform.parent);
+        Assert.Equal("Hi", GameObject.Find("Message").GetComponent<TMP_Text>().text);
+        Assert.Same(sprite, GameObject.Find("Picture").GetComponent<Image>().sprite);
+
+        var loading = screen.OpenPopup<LoadingPopup>(PopupPrefab<LoadingPopup>("Loading").gameObject);
+        alert.OnButtonPressed();
+        Engine.Frame();
+        Assert.False(alert);
+        Assert.Same(loading.gameObject, screen.OpenedPopup);
+        loading.Close();
+        Engine.Frame();
+        Assert.False(loading);
+        Assert.Null(screen.OpenedPopup);
+
+        alert = screen.OpenPopup<AlertPopup>(alertPrefab.gameObject);
+        alert.OnCloseButtonPressed();
+        Engine.Frame();
+        Assert.False(alert);
+        Assert.Null(screen.OpenedPopup);
+
+        int accepted = 0;
+        var ask = screen.OpenPopup<ConfirmationPopup>(askPrefab.gameObject);
+        ask.SetInfo("Sell?", "For 3 coins", () => accepted++);
+        ask.OnAcceptButtonPressed();
+        Engine.Frame();
+        Assert.Equal(1, accepted);
+        Assert.True(ask);
+        Assert.Same(ask.gameObject, screen.OpenedPopup);
+        Assert.Equal("For 3 coins", GameObject.Find("Secondary").GetComponent<TMP_Text>().text);
+    }
+
+    [Fact]
+    public void LeftMenuWithSettingsHidesThePanelAndTakesTheOpenPlace()
+    {
+        var screen = new GameObject("Screen").AddComponent<BaseScreen>();
+        var panel = new GameObject("Panel");
+        var prefab = PopupPrefab<LeftMenuPopup>("LeftMenu").gameObject;
+
+        var menu = screen.OpenPopup<LeftMenuPopup>(prefab);
+        menu.SetPupapData(0, 0);
+        Engine.Frame();
+        Assert.True(panel.activeSelf);
+        Assert.True(menu);
+
+        var settings = screen.OpenPopup<LeftMenuPopup>(prefab);
+        settings.SetPupapData(1, 0);
+        Assert.False(panel.activeSelf);
+        Assert.Same(settings.gameObject, screen.OpenedPopup);
     }
 }
