@@ -193,7 +193,7 @@ public static class Scenes
         return plant;
     }
 
-    static GameObject EnemyPrefab()
+    public static GameObject EnemyPrefab()
     {
         var enemy = Sprite(GameObject.Prefab("Enemy"), null);
         enemy.layer = LayerMask.NameToLayer("Enemy");
@@ -227,7 +227,7 @@ public static class Scenes
 
     static GameObject Obj(string name) => new GameObject(name);
 
-    static GameObject Child(object parent, string name)
+    public static GameObject Child(object parent, string name)
     {
         var go = new GameObject(name);
         go.transform.SetParent((parent as Component)?.transform ?? ((GameObject)parent).transform, false);
@@ -253,7 +253,7 @@ public static class Scenes
     static AudioClip Clip(string name) => new AudioClip { name = name };
 
     /// <summary>Sets a serialized field, as the inspector does, private ones included.</summary>
-    static void Set(object target, string field, object value)
+    public static void Set(object target, string field, object value)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)
             if (t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)

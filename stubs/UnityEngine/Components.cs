@@ -170,7 +170,7 @@ namespace UnityEngine
     {
         internal static readonly HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
 
-        static IEnumerable<Collider2D> Colliders(int layerMask) => Engine.bodies.OfType<Collider2D>().ToList()
+        static IEnumerable<Collider2D> Colliders(int layerMask) => Engine.bodies.OfType<Collider2D>()
             .Where(c => c.enabled && Engine.IsLive(c) && (layerMask & (1 << c.gameObject.layer)) != 0);
 
         /// <summary>Only the zero direction is cast: the colliders under the point.</summary>

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using GameCore;
 using TMPro;
 using UnityEngine;
@@ -62,16 +61,6 @@ public class HomeTests : GameTest
         Assert.Equal((30, 0, false, false, true), (state.coins, state.curLevel, state.SoilTypeAridIsOpen, state.GeneAridIsOpen, state.TutorialShow));
     }
 
-    static void Set(object target, string field, object value) =>
-        target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
-
-    static GameObject Child(GameObject parent, string name)
-    {
-        var go = new GameObject(name);
-        go.transform.SetParent(parent.transform, false);
-        return go;
-    }
-
     static T PopupPrefab<T>(string name) where T : Popup => GameObject.Prefab(name).AddComponent<T>();
 
     [Fact]
@@ -79,14 +68,14 @@ public class HomeTests : GameTest
     {
         var screen = new GameObject("Screen").AddComponent<BaseScreen>();
         var alertPrefab = PopupPrefab<AlertPopup>("Alert");
-        Set(alertPrefab, "textLabel", Child(alertPrefab.gameObject, "Message").AddComponent<TextMeshProUGUI>());
-        var picture = Child(alertPrefab.gameObject, "Picture");
+        Scenes.Set(alertPrefab, "textLabel", Scenes.Child(alertPrefab.gameObject, "Message").AddComponent<TextMeshProUGUI>());
+        var picture = Scenes.Child(alertPrefab.gameObject, "Picture");
         picture.AddComponent<Image>();
         picture.SetActive(false);
-        Set(alertPrefab, "image", picture);
+        Scenes.Set(alertPrefab, "image", picture);
         var askPrefab = PopupPrefab<ConfirmationPopup>("Ask");
-        Set(askPrefab, "primaryText", Child(askPrefab.gameObject, "Primary").AddComponent<TextMeshProUGUI>());
-        Set(askPrefab, "secondaryText", Child(askPrefab.gameObject, "Secondary").AddComponent<TextMeshProUGUI>());
+        Scenes.Set(askPrefab, "primaryText", Scenes.Child(askPrefab.gameObject, "Primary").AddComponent<TextMeshProUGUI>());
+        Scenes.Set(askPrefab, "secondaryText", Scenes.Child(askPrefab.gameObject, "Secondary").AddComponent<TextMeshProUGUI>());
 
         var alert = screen.OpenPopup<AlertPopup>(alertPrefab.gameObject);
         alert.SetText("Hi");

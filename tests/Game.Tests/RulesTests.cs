@@ -14,8 +14,7 @@ public class RulesTests : GameTest
 
     static EnemyAI Enemy(Vector3 at, EnemyData data)
     {
-        var prefab = (GameObject)typeof(Scenes).GetMethod("EnemyPrefab", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
-        var enemy = UnityEngine.Object.Instantiate(prefab, at, Quaternion.identity).GetComponent<EnemyAI>();
+        var enemy = UnityEngine.Object.Instantiate(Scenes.EnemyPrefab(), at, Quaternion.identity).GetComponent<EnemyAI>();
         enemy.Initialize(data, 1);
         return enemy;
     }
