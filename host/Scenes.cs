@@ -57,7 +57,7 @@ public static class Scenes
         Set(startPopup, "playButton", Button(start, "PlayButton", startPopup, "OnPlayButtonPressed").gameObject);
         Set(start.AddComponent<ScreenTransition>(), "sceneName", "Game");
         LevelInfo level = FileUtils.LoadLevel("Level" + (State.curLevel + 1));
-        screen.OpenPopup<StartGamePopup>(start).LoadLevelData(level.LocationName, level.BackgroundSprite);
+        if (level != null) screen.OpenPopup<StartGamePopup>(start).LoadLevelData(level.LocationName, level.BackgroundSprite);
     }
 
     static void BuildGame()

@@ -57,7 +57,6 @@ public class BattleManager : MonoBehaviour
         Coin.Collected += OnCollectCoin;
         LoadLevel();
         playSound = GetComponent<GameCore.PlaySound>();
-        batleCoins = State.coins;
     }
 
     void OnDestroy()
@@ -235,6 +234,7 @@ public class BattleManager : MonoBehaviour
     public void OnGameStarted()
     {
         gameStarted = true;
+        batleCoins = State.coins;
         if (cldSpawner == null)
         {
             cldSpawner = Instantiate(cloudSpawner).GetComponent<CloudSpawner>();

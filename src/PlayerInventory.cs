@@ -11,6 +11,24 @@ public class PlayerInventory : MonoBehaviour
     [SerializeField] private Transform content;
     private readonly List<ItemView> views = new List<ItemView>();
 
+    void Start()
+    {
+        ItemView.Ckicked += OnSelectedItem;
+    }
+
+    void OnDestroy()
+    {
+        ItemView.Ckicked -= OnSelectedItem;
+    }
+
+    /// <summary>
+    /// Помечен только выбранный предмет: с остальных строк отметка снимается.
+    /// </summary>
+    private void OnSelectedItem(ItemData item)
+    {
+        foreach (ItemView view in views) if (view.GetItem() != item) view.NotSelected();
+    }
+
     public void LoadInventary()
     {
         foreach (ItemView view in views) Destroy(view.gameObject);

@@ -14,7 +14,6 @@ public class BaseScreen : MonoBehaviour
         GameObject obj = Instantiate(popupPrefab, transform);
         T popup = obj.GetComponent<T>();
         popup.ParentScreen = this;
-        OpenedPopup = obj;
         return popup;
     }
 }

@@ -259,7 +259,7 @@ public class DialogueController : BaseScreen
             }
             DialogueLine line = currentDialogue.lines[currentLineIndex];
             string textToAnimate = LocalizationManager.Instance.GetLocalizedValue(line.localizationKey);
-            dialogueText.text = textToAnimate;
+            dialogueText.text = System.Text.RegularExpressions.Regex.Replace(textToAnimate, "№(.*?)№", m => gameScreen.State.GetState(m.Groups[1].Value));
             isTyping = false;
             if (line.choices == null || line.choices.Count == 0)
                 continueButton.SetActive(true);

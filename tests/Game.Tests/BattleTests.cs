@@ -68,8 +68,10 @@ public class BattleTests : GameTest
     public void PlantingSpendsTheSelectedSeed()
     {
         Load("Game");
+        Select("Carrot");
         var plant = Sow("Potato", Tile(0, 0));
         Assert.NotNull(plant);
+        Assert.Equal(new[] { "Potato" }, FindAll<ItemView>().Where(v => v.transform.Find("Selected").gameObject.activeSelf).Select(v => Label(v, "Name")));
         Assert.Equal(plant.GetPlantData().spriteBoring.name, plant.GetComponent<SpriteRenderer>().sprite.name);
         Assert.Equal("1", Label(View("Potato"), "Count"));
 
@@ -217,14 +219,16 @@ public class BattleTests : GameTest
     [Fact]
     public void WinTurnsPlantsIntoCoinsSavedAfterTheWait()
     {
+        Scenes.State.curLevel = 5; // the last level
         Load("Game");
         Queue().Clear(); // no pests left to come
         Sow("Potato", Tile(0, 0));
         Sow("Potato", Tile(1, 0));
+        Scenes.State.SetState("coins", "5"); // a dialogue's gift before the round starts
         int coins = Scenes.State.coins;
         Battle.OnGameStarted();
         Engine.Frame();
-        Assert.Equal(1, Scenes.State.curLevel);
+        Assert.Equal(6, Scenes.State.curLevel);
         Assert.Empty(Battle.plants);
         Assert.True(Tile(0, 0).IsEmpty() && Tile(1, 0).IsEmpty());
         var drops = FindAll<Coin>();
@@ -243,6 +247,8 @@ public class BattleTests : GameTest
 
         Press("CloseButton");
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
+        Assert.NotNull(Find<Shop>());
+        Assert.Null(Find<GameCore.StartGamePopup>()); // no level after the last
     }
 
     [Fact]

@@ -27,7 +27,7 @@ public class DialogueTests : GameTest
         Press("ContinueButton");
         Assert.Equal("Hello, grandson! Pests are after my garden and I am too old to fight them alone.", Text("Line"));
         Press("ContinueButton");
-        Engine.Run(5);
+        Press("ContinueButton"); // during typing: the whole line, its field filled in
         Assert.Equal("Here is some money for seeds and tools. You have 10 coins.", Text("Line"));
 
         Press("ContinueButton");

@@ -87,6 +87,8 @@ public class HomeTests : GameTest
         Assert.Same(sprite, GameObject.Find("Picture").GetComponent<Image>().sprite);
 
         var loading = screen.OpenPopup<LoadingPopup>(PopupPrefab<LoadingPopup>("Loading").gameObject);
+        Assert.Null(screen.OpenedPopup); // the place is SetPupapData's to take
+        screen.OpenedPopup = loading.gameObject;
         alert.OnButtonPressed();
         Engine.Frame();
         Assert.False(alert);
@@ -100,7 +102,6 @@ public class HomeTests : GameTest
         alert.OnCloseButtonPressed();
         Engine.Frame();
         Assert.False(alert);
-        Assert.Null(screen.OpenedPopup);
 
         int accepted = 0;
         var ask = screen.OpenPopup<ConfirmationPopup>(askPrefab.gameObject);
@@ -109,7 +110,6 @@ public class HomeTests : GameTest
         Engine.Frame();
         Assert.Equal(1, accepted);
         Assert.True(ask);
-        Assert.Same(ask.gameObject, screen.OpenedPopup);
         Assert.Equal("For 3 coins", GameObject.Find("Secondary").GetComponent<TMP_Text>().text);
     }
 
@@ -125,10 +125,15 @@ public class HomeTests : GameTest
         Engine.Frame();
         Assert.True(panel.activeSelf);
         Assert.True(menu);
+        Assert.Null(screen.OpenedPopup);
 
+        screen.OpenedPopup = menu.gameObject; // the popup open before the settings
         var settings = screen.OpenPopup<LeftMenuPopup>(prefab);
         settings.SetPupapData(1, 0);
+        Engine.Frame();
         Assert.False(panel.activeSelf);
+        Assert.False(menu);
+        Assert.True(settings);
         Assert.Same(settings.gameObject, screen.OpenedPopup);
     }
 }
