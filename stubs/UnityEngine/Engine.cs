@@ -22,7 +22,7 @@ namespace UnityEngine
 
         public static IReadOnlyList<GameObject> Roots => roots;
 
-        /// <summary>Runs one frame: Start, physics, Update, coroutines, then Destroy and scene loads.</summary>
+        /// <summary>Runs one frame: Start, physics, Update, coroutines, then Destroy and scene loads, whose Start runs before the frame ends.</summary>
         public static void Frame()
         {
             Time.frameCount++;
@@ -36,7 +36,7 @@ namespace UnityEngine
                 if (!co.done && co.steppedFrame < Time.frameCount && Time.time >= co.resumeAt) Step(co);
             coroutines.RemoveAll(co => co.done);
             foreach (var d in doomed.Where(d => d.at <= Time.time).ToList()) { doomed.Remove(d); DestroyNow(d.obj); }
-            SceneManagement.SceneManager.LoadPending();
+            if (SceneManagement.SceneManager.LoadPending()) StartPending();
         }
 
         /// <summary>Start for what has not started, as Unity does before physics and again before Update.</summary>

@@ -175,9 +175,9 @@ namespace UnityEngine.SceneManagement
             pending = name;
         }
 
-        internal static void LoadPending()
+        internal static bool LoadPending()
         {
-            if (pending == null) return;
+            if (pending == null) return false;
             string name = pending;
             pending = null;
             Engine.UnloadScene();
@@ -186,6 +186,7 @@ namespace UnityEngine.SceneManagement
             try { builders[name](); }
             finally { Engine.loading = false; }
             foreach (var go in Engine.Roots.ToArray()) Engine.AwakeTree(go);
+            return true;
         }
     }
 }

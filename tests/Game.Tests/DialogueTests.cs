@@ -23,7 +23,7 @@ public class DialogueTests : GameTest
         Load("Game");
         Engine.Run(0.5f);
         Assert.Equal("Grandpa Fyodor", Text("CharacterName"));
-        Assert.Equal("Hello", Text("Line"));
+        Assert.Equal("Hello,", Text("Line"));
         Press("ContinueButton");
         Assert.Equal("Hello, grandson! Pests are after my garden and I am too old to fight them alone.", Text("Line"));
         Press("ContinueButton");

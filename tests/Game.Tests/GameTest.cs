@@ -24,10 +24,10 @@ public abstract class GameTest : IDisposable
 
     public void Dispose() => Engine.Reset();
 
+    /// <summary>Loads a scene as the host starts it: one frame, after which its Start has run.</summary>
     protected static void Load(string scene)
     {
         SceneManager.LoadScene(scene);
-        Engine.Frame();
         Engine.Frame();
     }
 
