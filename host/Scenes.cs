@@ -149,7 +149,7 @@ public static class Scenes
         var repellent = Sprite(GameObject.Prefab("RepellentEffect"), "repellent_cloud");
         var effect = repellent.AddComponent<VisualEffect>();
         effect.spriteRenderer = repellent.GetComponent<SpriteRenderer>();
-        effect.duration = 2f;
+        effect.duration = 1.7f; // with its 0.3 s fade it ends as BattleManager destroys it, at 2 s
         Set(battle, "repelentEffectPrefab", repellent);
 
         var end = GameObject.Prefab("EndGamePopup");

@@ -323,8 +323,8 @@ public class BattleManager : MonoBehaviour
     }
     /// <summary>
     /// Spawns up to SeedFertility seeds (truncated to int), each crossed with the first random
-    /// neighbour; a seed is instantiated before the checks, so an early return leaves it without
-    /// data.
+    /// neighbour; a seed is instantiated only after the checks, so a plant with no planted
+    /// neighbour drops none.
     /// </summary>
     public void SpawnSeed(SoilTile tile)
     {
@@ -332,12 +332,12 @@ public class BattleManager : MonoBehaviour
         int seedsCount = (int)(tile.plantedPlant.GetPlantData().GetGeneValue(GeneType.SeedFertility));
         for (int i = 0; i < seedsCount; i++)
         {
-            GameObject seed = Instantiate(SeedPrefab, tile.transform);
             List<SoilTile> neighbors = gridSystem.GetRandomNeighbors(tile.x, tile.y);
             if(neighbors.Count<1)return;
             if (neighbors[0].plantedPlant == null) return;
             PlantData combinedData = geneCombiner.CombinePlants(tile.plantedPlant.GetPlantData(), neighbors[0].plantedPlant.GetPlantData());
             if (combinedData == null) return;
+            GameObject seed = Instantiate(SeedPrefab, tile.transform);
 
             seed.GetComponent<SpriteRenderer>().sprite = combinedData.spriteSeed;
             seed.GetComponent<Seed>().SetItemData(combinedData);

@@ -157,8 +157,7 @@ public class EffectSystem : MonoBehaviour
         {
             if (apply)
             {
-                // This writes speed into the EnemyData asset returned by GetEnemyData, so every
-                // enemy reading the same data sees the change.
+                // This writes speed into the enemy's own copy of its EnemyData.
                 enemy.GetEnemyData().speed = originalStats[StatType.MoveSpeed] * effect.moveSpeedModifier;
             }
             else
@@ -193,10 +192,11 @@ public class EffectSystem : MonoBehaviour
 
                 if (activeEffects[i].remainingTime <= 0)
                 {
-                    // Removing any effect restores the saved stats in full, even while other
-                    // effects are still active.
+                    // Removing an effect restores the saved stats, and the latest effect still
+                    // active is then applied again.
                     RemoveEffect(activeEffects[i]);
                     activeEffects.RemoveAt(i);
+                    if (activeEffects.Count > 0) ApplyStatModifiers(activeEffects[activeEffects.Count - 1].effect, true);
                 }
             }
 

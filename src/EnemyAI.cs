@@ -30,10 +30,10 @@ public class EnemyAI : MonoBehaviour {
 
     /// <summary>
     /// The direction argument and scale local are not used; health is taken from the data passed
-    /// in.
+    /// in. The enemy keeps its own copy of the data, so an effect on its speed slows no other enemy.
     /// </summary>
     public void Initialize(EnemyData enemyData, float direction) {
-        this.enemyData = enemyData;
+        this.enemyData = Instantiate(enemyData);
         spriteRenderer.sprite = enemyData.sprite1;
 
         Vector3 scale = transform.localScale;
@@ -55,6 +55,7 @@ public class EnemyAI : MonoBehaviour {
             MoveToTarget();
         }
         else {
+            rb.velocity = Vector2.zero;
             AttackPlant();
         }
     }

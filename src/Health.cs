@@ -37,8 +37,8 @@ public class Health : MonoBehaviour {
         if (animator != null) {
             animator.SetTrigger("TakeDamage");
         }
-        // Damage can push health below zero; Die runs on any hit that leaves it at zero or less.
-        if (currentHealth <= 0) {
+        // Damage can push health below zero; Die runs once, on the hit that takes it to zero or less.
+        if (currentHealth <= 0 && currentHealth + dmg > 0) {
             Die();
         }
     }

@@ -40,9 +40,13 @@ public class ItemView : MonoBehaviour
             image.sprite = item.plant.spriteSeed;
         }
 
-        // Subscribes to the static event on every call and never unsubscribes, so the handler
-        // stays attached to the event.
+        // The static event's handler is removed again when the view is destroyed.
         ItemData.ChangedCount += OnChangedCount;
+    }
+
+    private void OnDestroy()
+    {
+        ItemData.ChangedCount -= OnChangedCount;
     }
 
     public void OnClick()

@@ -208,10 +208,11 @@ public class Shop : MonoBehaviour
             }
         }
 
-        // This runs when no entry matched or the item is OneUse. The bought ItemData object itself
-        // goes into the list.
+        // This runs when no entry matched or the item is OneUse. A copy of the bought ItemData goes
+        // into the list, so each entry keeps its own count.
         if(!flag) {
-            inventaryData.Items.Add(itemData);
+            inventaryData.Items.Add(new ItemData(itemData.Name, itemData.Count, itemData.sprite, itemData.plant, itemData.Type,
+                                                 itemData.SoilTreatmentType, itemData.RepellentType));
         }
         
         return;

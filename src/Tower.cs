@@ -51,6 +51,7 @@ public class Tower : MonoBehaviour
             // The gene values override the inspector values; attackCooldown sets only the first
             // delay, and later shots use 1/fireRate.
             range = data.GetGeneValue(GeneType.attackRange);
+            if (rangeIndicator != null) rangeIndicator.transform.localScale = new Vector3(range * 2, range * 2, 1);
             damage = data.GetGeneValue(GeneType.attackDamage);
             fireCooldown = data.GetGeneValue(GeneType.attackCooldown);
         }

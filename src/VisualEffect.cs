@@ -43,9 +43,8 @@ public class VisualEffect : MonoBehaviour
             StartCoroutine(FlickerLight());
         }
         
-        // This timed Destroy runs at the same moment the pulse loop ends, so the 0.3 s fade-out
-        // may be cut short.
-        Destroy(gameObject, duration);
+        // With a sprite, PulseEffect destroys the object after its 0.3 s fade-out.
+        if (spriteRenderer == null) Destroy(gameObject, duration);
     }
 
     private IEnumerator PulseEffect()

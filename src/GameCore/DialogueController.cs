@@ -302,7 +302,7 @@ public class DialogueController : BaseScreen
                 {
                     if (splitParam[1] == "Exit")
                     {
-                        popup.OnPlayButtonPressed();
+                        line.nextDialogueID = "№Exit";
                     }
                     else
                     {

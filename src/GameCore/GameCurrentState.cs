@@ -32,8 +32,8 @@ namespace GameCore
         /// <summary>
         /// Looks up a public field by its exact name, and an unknown name does nothing. A value
         /// that parses as an integer is added to the field, so the field must be an int: with coins
-        /// 10, "5" gives 15 and "-3" gives 7. Any other value is appended to the field's current
-        /// text.
+        /// 10, "5" gives 15 and "-3" gives 7. Any other value is converted to the field's type and
+        /// replaces it, so "true" sets a flag.
         /// </summary>
         public void SetState(string specName, string value)
         {
@@ -48,7 +48,7 @@ namespace GameCore
                 }
                 else
                 {
-                    fieldInfo.SetValue(this, fieldInfo.GetValue(this).ToString()+value);
+                    fieldInfo.SetValue(this, Convert.ChangeType(value, fieldInfo.FieldType));
                 }
                 // Raised only when the field was found.
                 StateChanged?.Invoke();

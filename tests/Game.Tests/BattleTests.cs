@@ -126,6 +126,7 @@ public class BattleTests : GameTest
         Assert.True(Vector3.Distance(enemy.transform.position, near.transform.position) < distance);
 
         Assert.True(RunUntil(() => near.currentHealth < near.maxHealth, 60));
+        Assert.Equal(Vector2.zero, enemy.GetComponent<Rigidbody2D>().velocity); // stops to bite
         Assert.All(plants.Select(p => p.GetComponent<Health>()).Where(h => h != near), h => Assert.Equal(h.maxHealth, h.currentHealth));
         Assert.Equal(enemy.GetEnemyData().spriteAtack, enemy.GetComponent<SpriteRenderer>().sprite);
         var tile = near.GetComponentInParent<SoilTile>();
@@ -176,9 +177,11 @@ public class BattleTests : GameTest
     {
         Load("Game");
         Tile(0, 0).soilType = SoilType.Fertile;
-        Sow("Carrot", Tile(1, 0));
         var potato = Sow("Potato", Tile(0, 0));
         float sown = Time.time;
+        Battle.SpawnSeed(Tile(0, 0)); // no planted neighbour: no seed
+        Assert.Empty(Tile(0, 0).GetComponentsInChildren<Seed>());
+        Sow("Carrot", Tile(1, 0));
         var data = potato.GetPlantData();
         Assert.True(RunUntil(() => potato.GetComponent<SpriteRenderer>().sprite == data.sprite, 30));
         Assert.Equal(Field<float>(potato, "growTime") / Tile(0, 0).GetGrowthModifier(), Time.time - sown, 1);

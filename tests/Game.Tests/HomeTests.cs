@@ -38,6 +38,9 @@ public class HomeTests : GameTest
         Press("BuyButton");
         Assert.Equal(4, Scenes.State.coins);
         Assert.Equal(new[] { ("ClearTheWeeds", 1), ("ClearTheWeeds", 1) }, Scenes.Inventory.Items.Select(i => (i.Name, i.Count)));
+        Scenes.Inventory.Items[0].ChangeCount(-1); // one used up, the other still there
+        Press("BuyButton");
+        Assert.Equal(new[] { 0, 1, 1 }, Scenes.Inventory.Items.Select(i => i.Count));
     }
 
     [Fact]
@@ -59,6 +62,8 @@ public class HomeTests : GameTest
         state.SoilTypeAridIsOpen = state.GeneAridIsOpen = state.TutorialShow = true;
         state.ResetStats();
         Assert.Equal((30, 0, false, false, true), (state.coins, state.curLevel, state.SoilTypeAridIsOpen, state.GeneAridIsOpen, state.TutorialShow));
+        state.SetState("TutorialShow", "false");
+        Assert.False(state.TutorialShow);
     }
 
     static T PopupPrefab<T>(string name) where T : Popup => GameObject.Prefab(name).AddComponent<T>();

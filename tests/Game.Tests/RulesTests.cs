@@ -106,14 +106,17 @@ public class RulesTests : GameTest
         var boost = new EffectData { effectName = "Boost", damageModifier = 1.5f, duration = 1 };
         effects.ApplyEffect(boost);
         Assert.Equal(15, tower.damage);
-        effects.ApplyEffect(new EffectData { effectName = "Rage", damageModifier = 2, attackSpeedModifier = 3, duration = 1 });
+        effects.ApplyEffect(new EffectData { effectName = "Rage", damageModifier = 2, attackSpeedModifier = 3, duration = 2 });
         effects.ApplyEffect(boost); // same name: timer only
         Assert.Equal((20f, 3f, 4f), (tower.damage, tower.fireRate, tower.range));
         Assert.True(effects.HasEffect("Boost") && effects.HasEffect("Rage"));
 
-        Engine.Run(1.1f);
+        Engine.Run(1.1f); // Boost ends, Rage goes on
+        Assert.Equal((20f, 3f, 4f), (tower.damage, tower.fireRate, tower.range));
+        Assert.True(!effects.HasEffect("Boost") && effects.HasEffect("Rage"));
+        Engine.Run(1);
         Assert.Equal((10f, 1f, 4f), (tower.damage, tower.fireRate, tower.range));
-        Assert.False(effects.HasEffect("Boost") || effects.HasEffect("Rage"));
+        Assert.False(effects.HasEffect("Rage"));
     }
 
     [Fact]
@@ -136,12 +139,12 @@ public class RulesTests : GameTest
 
         Engine.Run(1.1f);
         Assert.Equal((6f, 3f), (tower.damage, tower.range));
-        Assert.Equal(speed / 2, data.speed);
+        Assert.Equal((speed / 2, speed), (enemy.GetEnemyData().speed, data.speed)); // only this enemy is slowed
         ally.transform.position = new Vector3(-5, 0); // both leave the aura
         enemy.transform.position = new Vector3(5, 0);
         Engine.Run(1.1f);
         Assert.Equal((3f, 2f), (tower.damage, tower.range));
-        Assert.Equal(speed, data.speed);
+        Assert.Equal(speed, enemy.GetEnemyData().speed);
     }
 
     [Fact]
